@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class CameraManager : MonoBehaviour {
+
+	// the point the camera looks at and turns about
+	public GameObject _target;
+	// degrees turned per pixel of mouse movement
+	public float _rotationSpeed = 0.5f;
+
+	private VoxelCubeManager _voxelCubeManager;
+	private Vector3 _lastMousePosition = Vector3.zero;
+
+	public VoxelCubeManager VoxelCubeManager {
+		get { return _voxelCubeManager; }
+		set { _voxelCubeManager = value; }
+	}
+
+	// Update is called once per frame
+	void Update () {
+		Vector3 mousePosition = Input.mousePosition;
+
+		// turn about the target while the right mouse button is held, unless the editor forbids it
+		if (_voxelCubeManager != null && _voxelCubeManager.isAbleToUpdateCamera() && Input.GetMouseButton(1)) {
+			Vector3 mouseDelta = mousePosition - _lastMousePosition;
+			Vector3 targetPosition = _target.transform.position;
+
+			transform.RotateAround(targetPosition, Vector3.up, mouseDelta.x * _rotationSpeed);
+			transform.RotateAround(targetPosition, transform.right, -mouseDelta.y * _rotationSpeed);
+		}
+
+		_lastMousePosition = mousePosition;
+	}
+
+	// put the target at the centre of a new grid and the camera far enough back to see all of it
+	public void moveCameraOnNew(int length, int width, int depth, long puffSize) {
+		// voxel centres run from 0 to (count - 1) * puffSize on each axis
+		Vector3 centre = new Vector3((length - 1) * puffSize * 0.5f,
+			(width - 1) * puffSize * 0.5f,
+			(depth - 1) * puffSize * 0.5f);
+		_target.transform.position = centre;
+
+		// sphere around the whole grid, fitted into the field of view
+		float radius = Mathf.Sqrt(length * length + width * width + depth * depth) * puffSize * 0.5f;
+		float halfFieldOfView = GetComponent<Camera>().fieldOfView * 0.5f * Mathf.Deg2Rad;
+		float distance = radius / Mathf.Sin(halfFieldOfView);
+
+		// keep the current view direction
+		transform.position = centre - transform.forward * distance;
+		transform.LookAt(_target.transform);
+	}
+}
