@@ -136,7 +136,7 @@ namespace BlueSkies
                 else
                 {
                    Position = _currentCloud.ParentCloudLayer.getLayerPosition();
-                   ICloudDescriptor layerDescriptor = _currentCloud.ParentCloudLayer.getLayerDescriptor();
+                   ICloudLayerDescriptor layerDescriptor = _currentCloud.ParentCloudLayer.getLayerDescriptor();
                    Shape = layerDescriptor.Dimensions * _CLOUD_LAYER_SHAPE_OFFSET;
                 }
             }
