@@ -6,11 +6,10 @@ public class CameraManager : MonoBehaviour {
 
 	// the point the camera looks at and turns about
 	public GameObject _target;
-	// degrees turned per pixel of mouse movement
-	public float _rotationSpeed = 0.5f;
+	// degrees turned per unit of mouse movement
+	public float _rotationSpeed = 5.0f;
 
 	private VoxelCubeManager _voxelCubeManager;
-	private Vector3 _lastMousePosition = Vector3.zero;
 
 	public VoxelCubeManager VoxelCubeManager {
 		get { return _voxelCubeManager; }
@@ -19,18 +18,13 @@ public class CameraManager : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		Vector3 mousePosition = Input.mousePosition;
-
 		// turn about the target while the right mouse button is held, unless the editor forbids it
 		if (_voxelCubeManager != null && _voxelCubeManager.isAbleToUpdateCamera() && Input.GetMouseButton(1)) {
-			Vector3 mouseDelta = mousePosition - _lastMousePosition;
 			Vector3 targetPosition = _target.transform.position;
 
-			transform.RotateAround(targetPosition, Vector3.up, mouseDelta.x * _rotationSpeed);
-			transform.RotateAround(targetPosition, transform.right, -mouseDelta.y * _rotationSpeed);
+			transform.RotateAround(targetPosition, Vector3.up, Input.GetAxis("Mouse X") * _rotationSpeed);
+			transform.RotateAround(targetPosition, transform.right, -Input.GetAxis("Mouse Y") * _rotationSpeed);
 		}
-
-		_lastMousePosition = mousePosition;
 	}
 
 	// put the target at the centre of a new grid and the camera far enough back to see all of it
