@@ -94,6 +94,10 @@ namespace UnityEngine
 		/// </summary>
 		public static void Destroy(Object obj)
 		{
+			if (IsNull(obj))
+			{
+				return;
+			}
 			if (obj is GameObject)
 			{
 				((GameObject)obj).destroyHierarchy();
@@ -103,14 +107,14 @@ namespace UnityEngine
 				((Component)obj).gameObject._components.Remove((Component)obj);
 				obj._destroyed = true;
 			}
-			else if (!IsNull(obj) && !(obj is Transform))
+			else if (!(obj is Transform))
 			{
 				obj._destroyed = true;
 			}
 		}
 
 		/// <summary>
-		/// Components of type T on the active objects of the scene.
+		/// The active objects of the scene, or their components, of type T.
 		/// </summary>
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
@@ -119,6 +123,10 @@ namespace UnityEngine
 			{
 				if (g.activeInHierarchy)
 				{
+					if (g is T)
+					{
+						found.Add((T)(Object)g);
+					}
 					foreach (Component c in g._components)
 					{
 						if (c is T)
@@ -236,6 +244,19 @@ namespace UnityEngine
 				}
 			}
 			return default(T);
+		}
+
+		public T[] GetComponents<T>()
+		{
+			List<T> found = new List<T>();
+			foreach (Component c in _components)
+			{
+				if (c is T)
+				{
+					found.Add((T)(object)c);
+				}
+			}
+			return found.ToArray();
 		}
 
 		public Component GetComponent(Type type)
@@ -360,6 +381,7 @@ namespace UnityEngine
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
+		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
 
 		/// <summary>
 		/// A copy for an instantiated object: engine components keep all their settings.
