@@ -23,7 +23,6 @@ namespace UnityEngine
 		public float gravityModifier { get; set; }
 		public bool loop { get; set; } = true;
 		public bool playOnAwake { get; set; } = true;
-		public bool isPlaying { get; private set; }
 
 		public int maxParticles
 		{
@@ -38,9 +37,11 @@ namespace UnityEngine
 		public ShapeModule shape { get { return new ShapeModule(this); } }
 		public TextureSheetAnimationModule textureSheetAnimation { get { return new TextureSheetAnimationModule(this); } }
 
+		/// <summary>
+		/// Nothing is simulated, so the particles stay as set.
+		/// </summary>
 		public void Play()
 		{
-			isPlaying = true;
 		}
 
 		/// <summary>
@@ -79,7 +80,6 @@ namespace UnityEngine
 
 		public struct MinMaxCurve
 		{
-			public float constantMin;
 			public float constantMax;
 		}
 

@@ -133,7 +133,6 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh { get; set; }
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 	}
 
 	public class Shader : Object
@@ -142,8 +141,6 @@ namespace UnityEngine
 		{
 			this.name = name;
 		}
-
-		public bool isSupported { get { return true; } }
 	}
 
 	public class Texture : Object
@@ -173,9 +170,6 @@ namespace UnityEngine
 			_depth = depth;
 			_format = format;
 		}
-
-		public int depth { get { return _depth; } }
-		public RenderTextureFormat format { get { return _format; } }
 
 		public static RenderTexture active { get; set; }
 
@@ -245,11 +239,6 @@ namespace UnityEngine
 		public Color GetColor(string name) { return get(_vectors, name); }
 		public Matrix4x4 GetMatrix(string name) { return get(_matrices, name); }
 		public Texture GetTexture(string name) { return get(_textures, name); }
-
-		public bool HasProperty(string name)
-		{
-			return _floats.ContainsKey(name) || _vectors.ContainsKey(name) || _matrices.ContainsKey(name) || _textures.ContainsKey(name);
-		}
 
 		/// <summary>
 		/// Draws nothing; a pass is ready when the material has a shader.
