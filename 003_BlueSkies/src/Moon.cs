@@ -103,7 +103,7 @@ namespace BlueSkies
 
 		protected override Vector3 getPosition()
 		{
-			Vector3 position = BlueSkiesManager.Instance().SilverLining.getMoonPosition(_CELESTIAL_DISTANCE);
+			Vector3 position = _position = BlueSkiesManager.Instance().SilverLining.getMoonPosition(_CELESTIAL_DISTANCE);
 			return position;
 		}
 
