@@ -242,6 +242,40 @@ namespace BlueSkiesTests
 		}
 
 		[Theory]
+		[InlineData(12, true)]
+		[InlineData(0, false)]
+		public void SunFallsBackToAFixedColourWhenTheModelsIsClipped(int hour, bool lit)
+		{
+			Scene scene = Scene.Load("_hour=" + hour);
+			scene.Step(1);
+
+			Color colour;
+			M.SilverLining.getSunColor(out colour);
+			Color32 expected = lit ? (Color32)colour : new Color32(0x68, 0x42, 0x1a, 0xff);
+			Assert.Equal(expected, Particles(GameObject.Find("Sun"))[0].startColor);
+			Assert.Equal(lit, scene.Sunlight.GetComponent<Light>().enabled);
+		}
+
+		[Fact]
+		public void SunLowInTheWestGrowsWithTheIllusion()
+		{
+			Scene scene = Scene.Load("_moonIllusion=true", "_advanceTimeRate=1000", "_hour=15");
+			scene.Step(45);
+
+			Assert.False(M.Atmosphere.isSunRising());
+			Assert.Equal(220.0f, Particles(GameObject.Find("Sun"))[0].startSize, 2);
+		}
+
+		[Fact]
+		public void NonPositiveLightingRefreshRateBecomesOneSecond()
+		{
+			Scene scene = Scene.Load("_lightingRefreshRate=0");
+			scene.Step(1);
+
+			Assert.Equal(1.0f, M._lightingRefreshRate);
+		}
+
+		[Theory]
 		[InlineData(7u, 100u)]
 		[InlineData(0u, 0u)]
 		public void SkyModelRefusesABadDescriptor(uint type, uint puffSize)
