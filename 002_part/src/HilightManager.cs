@@ -22,7 +22,7 @@ public class HilightManager {
 			if (hilighted.Key == null) {
 				// voxel was erased, nothing to restore
 				restoredVoxels.Add(hilighted.Key);
-			} else if (_editableVoxels == null || !_editableVoxels.Contains(hilighted.Key)) {
+			} else if (!_editableVoxels.Contains(hilighted.Key)) {
 				hilighted.Key.GetComponent<Renderer>().material.color = hilighted.Value;
 				restoredVoxels.Add(hilighted.Key);
 			}
@@ -32,14 +32,12 @@ public class HilightManager {
 			_hilightedVoxels.Remove(voxel);
 		}
 
-		if (_editableVoxels != null) {
-			foreach (GameObject voxel in _editableVoxels) {
-				// keep the voxel's own colour the first time it is hilighted
-				if (voxel != null && !_hilightedVoxels.ContainsKey(voxel)) {
-					Material material = voxel.GetComponent<Renderer>().material;
-					_hilightedVoxels.Add(voxel, material.color);
-					material.color = _hilightColor;
-				}
+		foreach (GameObject voxel in _editableVoxels) {
+			// keep the voxel's own colour the first time it is hilighted
+			if (voxel != null && !_hilightedVoxels.ContainsKey(voxel)) {
+				Material material = voxel.GetComponent<Renderer>().material;
+				_hilightedVoxels.Add(voxel, material.color);
+				material.color = _hilightColor;
 			}
 		}
 	}
