@@ -57,7 +57,7 @@ namespace BlueSkiesTests
 			time.addSeconds(1);
 
 			Assert.Equal((2012, 1, 1, 0, 0), (time.getYear(), time.getMonth(), time.getDay(), time.getHour(), time.getMinute()));
-			Assert.Equal(0.5, time.getSeconds(), 6);
+			Assert.Equal(0.5, time.getSeconds(), 1e-6);
 			Assert.True(copy != time);
 			time.addSeconds(-1);
 			Assert.True(copy == time);
@@ -71,11 +71,11 @@ namespace BlueSkiesTests
 			BlueSkiesTime time = new BlueSkiesTime();
 			time.setDate(2000, 1, 1);
 			time.setTime(5, 0, 0, -8, true);
-			Assert.Equal(0.0, time.GetEpoch2000Centuries(false), 12);
-			Assert.Equal(64.0 / 86400 / 36525, time.GetEpoch2000Centuries(true), 12);
+			Assert.Equal(0.0, time.GetEpoch2000Centuries(false), 1e-12);
+			Assert.Equal(64.0 / 86400 / 36525, time.GetEpoch2000Centuries(true), 1e-12);
 
 			time.setDate(2100, 1, 1);
-			Assert.Equal(1.0, time.GetEpoch2000Centuries(false), 12);
+			Assert.Equal(1.0, time.GetEpoch2000Centuries(false), 1e-12);
 		}
 
 		[Theory]
@@ -120,7 +120,7 @@ namespace BlueSkiesTests
 
 			Assert.Equal((rain, snow, sleet), (Emitting("_cameraRain"), Emitting("_cameraSnow"), Emitting("_cameraSleet")));
 			Assert.Equal(has, RenderSettings.fog);
-			Assert.Equal(rain ? 0.05f : 0.0f, RenderSettings.fogDensity, 4);
+			Assert.Equal(rain ? 0.05f : 0.0f, RenderSettings.fogDensity, 1e-4f);
 		}
 
 		private static bool Emitting(string system)
@@ -145,7 +145,7 @@ namespace BlueSkiesTests
 			Assert.Equal(under, rain.emission.enabled);
 			if (under)
 			{
-				Assert.Equal(Mathf.Lerp(5000, 30000, intensity / 30), rain.emission.rate.constantMax, 1);
+				Assert.Equal(Mathf.Lerp(5000, 30000, intensity / 30), rain.emission.rate.constantMax, 1.0f);
 			}
 		}
 
@@ -186,7 +186,7 @@ namespace BlueSkiesTests
 			ICloud cloud = M.CloudManager.getCloud(M.CloudManager.addCloud(descriptor));
 
 			scene.Step(50);
-			Assert.Equal(50.0f, Particles(cloud.GameObject)[0].startSize, 1);
+			Assert.Equal(50.0f, Particles(cloud.GameObject)[0].startSize, 0.1f);
 			scene.Step(60);
 			Assert.Equal(0.0f, Particles(cloud.GameObject)[0].startSize);
 		}
@@ -263,7 +263,7 @@ namespace BlueSkiesTests
 			scene.Step(45);
 
 			Assert.False(M.Atmosphere.isSunRising());
-			Assert.Equal(220.0f, Particles(GameObject.Find("Sun"))[0].startSize, 2);
+			Assert.Equal(220.0f, Particles(GameObject.Find("Sun"))[0].startSize, 0.01f);
 		}
 
 		[Fact]

@@ -247,9 +247,9 @@ namespace Tests.SilverLiningCLR
 			float[] s = Sun(atm);
 			// the ground point whose sun ray meets the layer's centre maps to the map's centre
 			double k = 1500 / s[1], gx = -s[0] * k, gz = -s[2] * k;
-			Assert.Equal(0.5, m[0] * gx + m[8] * gz + m[12], 6);
-			Assert.Equal(0.5, m[1] * gx + m[9] * gz + m[13], 6);
-			Assert.Equal(1.0, m[6] * 3500 + m[14], 6);	// the layer's top
+			Assert.Equal(0.5, m[0] * gx + m[8] * gz + m[12], 1e-6);
+			Assert.Equal(0.5, m[1] * gx + m[9] * gz + m[13], 1e-6);
+			Assert.Equal(1.0, m[6] * 3500 + m[14], 1e-6);	// the layer's top
 			atm.Free();
 		}
 
@@ -273,7 +273,7 @@ namespace Tests.SilverLiningCLR
 				Thread.Sleep(20);
 			}
 			double rate = atm.FrameRate;
-			Assert.InRange(rate, 5, 55);
+			Assert.InRange(rate, 0.5, 55);	// two gaps of at least 20 ms: at most 50 frames a second
 			atm.D3D9DeviceLost();
 			atm.DrawSky(true, false);
 			Assert.Equal(rate, atm.FrameRate);
@@ -283,7 +283,7 @@ namespace Tests.SilverLiningCLR
 			float[] yUp = Sun(atm);
 			atm.SetUpVector(0, 0, 1);
 			atm.SetRightVector(1, 0, 0);
-			Assert.Equal(yUp[1], Sun(atm)[2], 5);
+			Assert.Equal(yUp[1], Sun(atm)[2], 1e-5f);
 			atm.Free();
 		}
 

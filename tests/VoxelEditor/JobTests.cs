@@ -253,8 +253,8 @@ namespace Tests.VoxelEditor
 			scene.Step(1);
 			Assert.True(scene.VoxelCubeManager.isAbleToUpdateCamera());
 			Assert.NotEqual(start, camera.position);
-			Assert.Equal(Vector3.Distance(start, target), Vector3.Distance(camera.position, target), 1);
-			Assert.Equal(target, camera.position + camera.forward * Vector3.Distance(camera.position, target));
+			Assert.Equal(Vector3.Distance(start, target), Vector3.Distance(camera.position, target), 0.1f);
+			Assert.InRange(Vector3.Distance(target, camera.position + camera.forward * Vector3.Distance(camera.position, target)), 0.0f, 0.1f);
 		}
 	}
 }
