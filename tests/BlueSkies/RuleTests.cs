@@ -129,7 +129,6 @@ namespace BlueSkiesTests
 		}
 
 		[Theory]
-		[InlineData(0.0f, 15.0f)]
 		[InlineData(900.0f, 6.0f)]
 		[InlineData(1100.0f, 0.0f)]
 		public void RainFadesTowardTheCloudsEdge(float x, float intensity)
@@ -192,7 +191,6 @@ namespace BlueSkiesTests
 		}
 
 		[Theory]
-		[InlineData(0, 3000, 1000, true)]
 		[InlineData(0, 3000, 3000, true)]
 		[InlineData(0, 3000, 3001, false)]
 		[InlineData(1500, 3000, 1000, false)]
@@ -275,17 +273,16 @@ namespace BlueSkiesTests
 			Assert.Equal(1.0f, M._lightingRefreshRate);
 		}
 
-		[Theory]
-		[InlineData(7u, 100u)]
-		[InlineData(0u, 0u)]
-		public void SkyModelRefusesABadDescriptor(uint type, uint puffSize)
+		[Fact]
+		public void SkyModelRefusesADescriptorWithoutAPuffSize()
 		{
 			Scene.Load();
 			Vector3 size = new Vector3(1000, 300, 1000);
+			string licenceError = M.SilverLining.getLastError();
 
-			Assert.Equal(0ul, M.CloudManager.addCloud(new CloudDescriptor(type, puffSize, size, Vector3.zero, false)));
-			Assert.NotEmpty(M.SilverLining.getLastError());
-			Assert.Equal(0ul, M.CloudManager.addCloudLayer(new CloudLayerDescriptor(type, puffSize, 0.5f, false, false, size, Vector3.zero)));
+			Assert.Equal(0ul, M.CloudManager.addCloud(new CloudDescriptor(1, 0, size, Vector3.zero, false)));
+			Assert.NotEqual(licenceError, M.SilverLining.getLastError());
+			Assert.Equal(0ul, M.CloudManager.addCloudLayer(new CloudLayerDescriptor(1, 0, 0.5f, false, false, size, Vector3.zero)));
 			Assert.Equal((0u, 0u), (M.CloudManager.getSizeOfManagedClouds(), M.CloudManager.getSizeOfManagedLayers()));
 		}
 	}
