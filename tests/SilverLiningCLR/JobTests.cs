@@ -159,6 +159,8 @@ namespace Tests.SilverLiningCLR
 			Assert.Equal((20.0, 270.0), (v, heading));
 			Assert.True(atm.Conditions.RemoveWind(high));
 			Assert.False(atm.Conditions.RemoveWind(high));
+			atm.Conditions.GetWind(out v, out heading, 3000);
+			Assert.Equal((0.0, 0.0), (v, heading));	// outside every volume: calm
 			atm.Conditions.GetWind(out v, out heading, 500);
 			Assert.Equal((5.0, 90.0), (v, heading));
 			Assert.NotEqual(low, high);
@@ -203,6 +205,7 @@ namespace Tests.SilverLiningCLR
 			Assert.Equal(32, inside);	// 40% of the 80 clouds' places
 			Assert.False(layer.IsInsideCloud(20000, 1600, 0));
 			Assert.True(atm.Conditions.RemoveCloudLayer(layer));
+			Assert.False(atm.Conditions.RemoveCloudLayer(layer));
 			atm.Free();
 		}
 
@@ -303,28 +306,6 @@ namespace Tests.SilverLiningCLR
 			atm.HDR = true;
 			atm.UnitScale = 0.3048;
 			Assert.Equal((2.2, true, false, true, true, 0.3048), (atm.Gamma, atm.InfraRedMode, atm.FarCulling, atm.LensFlare, atm.HDR, atm.UnitScale));
-			atm.Free();
-		}
-
-		[Fact]
-		public void GetWindOutsideEveryVolumeIsCalm()
-		{
-			AtmosphereCLR atm = Sky(12);
-			double v, heading;
-			atm.Conditions.SetWind(0, 1000, 5, 90);
-			atm.Conditions.GetWind(out v, out heading, 1500);
-			Assert.Equal((0.0, 0.0), (v, heading));
-			atm.Free();
-		}
-
-		[Fact]
-		public void RemovingALayerTwiceFails()
-		{
-			AtmosphereCLR atm = Sky(12);
-			CloudLayerCLR layer = Layer(atm, CloudLayerCLR.CloudTypes.STRATUS, false);
-			atm.Conditions.AddCloudLayer(layer);
-			Assert.True(atm.Conditions.RemoveCloudLayer(layer));
-			Assert.False(atm.Conditions.RemoveCloudLayer(layer));
 			atm.Free();
 		}
 
