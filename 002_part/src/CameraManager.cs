@@ -4,10 +4,11 @@ using UnityEngine;
 
 public class CameraManager : MonoBehaviour {
 
+	// degrees turned per unit of mouse movement
+	private const float _ROTATION_SPEED = 5.0f;
+
 	// the point the camera looks at and turns about
 	public GameObject _target;
-	// degrees turned per unit of mouse movement
-	public float _rotationSpeed = 5.0f;
 
 	private VoxelCubeManager _voxelCubeManager;
 
@@ -19,11 +20,11 @@ public class CameraManager : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// turn about the target while the right mouse button is held, unless the editor forbids it
-		if (_voxelCubeManager != null && _voxelCubeManager.isAbleToUpdateCamera() && Input.GetMouseButton(1)) {
+		if (_voxelCubeManager.isAbleToUpdateCamera() && Input.GetMouseButton(1)) {
 			Vector3 targetPosition = _target.transform.position;
 
-			transform.RotateAround(targetPosition, Vector3.up, Input.GetAxis("Mouse X") * _rotationSpeed);
-			transform.RotateAround(targetPosition, transform.right, -Input.GetAxis("Mouse Y") * _rotationSpeed);
+			transform.RotateAround(targetPosition, Vector3.up, Input.GetAxis("Mouse X") * _ROTATION_SPEED);
+			transform.RotateAround(targetPosition, transform.right, -Input.GetAxis("Mouse Y") * _ROTATION_SPEED);
 		}
 	}
 

@@ -5,9 +5,6 @@ using BlueSkies;
 
 public class PreviewManager : MonoBehaviour {
 
-	// sprite colour of the preview clouds, lit later by the sky
-	public Color _cloudColor = Color.white;
-
 	// ids of the clouds shown by the running preview
 	private IList<ulong> _previewClouds = new List<ulong>();
 	private bool _isRunning = false;
@@ -31,9 +28,9 @@ public class PreviewManager : MonoBehaviour {
 			CloudDescriptor descriptor = new CloudDescriptor((uint) CloudType.CUMULUS_CONGESTUS, puffSize,
 				scale, voxel.Key.transform.position, false);
 
-			// one point at the cloud's own position
+			// one point at the cloud's own position, in white: the sky lights it later
 			Vector3[] points = new Vector3[] { Vector3.zero };
-			ulong uid = cloudManager.addCloud(descriptor, points, voxel.Value, _cloudColor);
+			ulong uid = cloudManager.addCloud(descriptor, points, voxel.Value, Color.white);
 			if (uid != 0) {
 				_previewClouds.Add(uid);
 			}

@@ -16,7 +16,7 @@ public class UIManager : MonoBehaviour {
 
 	public bool isNoWindowOpen() {
 		foreach (GameObject window in _windows) {
-			if (window != null && window.activeSelf) {
+			if (window.activeSelf) {
 				return false;
 			}
 		}
