@@ -53,39 +53,33 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return instantiate(original, null);
+			return instantiate(original, null, Quaternion.identity);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			return instantiate(original, new Pose(position, rotation));
-		}
-
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Instantiate((Object)original);
+			return instantiate(original, position, rotation);
 		}
 
 		/// <summary>
-		/// Clones the whole object (a component's object for a component), places it, then wakes
-		/// its MonoBehaviours when it is active.
+		/// Clones the whole game object, places it, then wakes its MonoBehaviours when it is active.
 		/// </summary>
-		private static Object instantiate(Object original, Pose? pose)
+		private static Object instantiate(Object original, Vector3? position, Quaternion rotation)
 		{
-			GameObject source = original is Component ? ((Component)original).gameObject : original as GameObject;
+			GameObject source = original as GameObject;
 			if (IsNull(source))
 			{
 				throw new ArgumentException("The Object you want to instantiate is null or not a GameObject.");
 			}
 			GameObject copy = source.Clone(null);
 			copy.name = source.name + "(Clone)";
-			if (pose.HasValue)
+			if (position.HasValue)
 			{
-				copy.transform.position = pose.Value.position;
-				copy.transform.rotation = pose.Value.rotation;
+				copy.transform.position = position.Value;
+				copy.transform.rotation = rotation;
 			}
 			copy.awakenHierarchy();
-			return original is Component ? (Object)copy.GetComponent(original.GetType()) : copy;
+			return copy;
 		}
 
 		/// <summary>
@@ -140,18 +134,6 @@ namespace UnityEngine
 		}
 	}
 
-	public struct Pose
-	{
-		public Vector3 position;
-		public Quaternion rotation;
-
-		public Pose(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
-		}
-	}
-
 	public enum PrimitiveType
 	{
 		Cube = 3,
@@ -164,8 +146,6 @@ namespace UnityEngine
 		private readonly Transform _transform;
 		private readonly bool _inScene;
 		private bool _activeSelf = true;
-
-		public GameObject() : this("New Game Object", true) { }
 
 		public GameObject(string name) : this(name, true) { }
 
@@ -189,7 +169,6 @@ namespace UnityEngine
 		public string tag { get; set; } = "Untagged";
 		public bool isStatic { get; set; }
 		public Transform transform { get { return _transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return _activeSelf; } }
 
 		public bool activeInHierarchy
@@ -375,12 +354,9 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return _gameObject; } }
 		public Transform transform { get { return _gameObject.transform; } }
-		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
 
 		/// <summary>

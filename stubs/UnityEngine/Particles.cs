@@ -147,7 +147,6 @@ namespace UnityEngine
 		public bool emit { get; set; } = true;
 		public float maxEmission { get; set; }
 		public float emitterVelocityScale { get; set; }
-		public int particleCount { get { return _particles.Length; } }
 
 		public Particle[] particles
 		{

@@ -26,9 +26,7 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Vector3 point;
 		public Vector3 normal;
-		public float distance;
 		public Collider collider;
 
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
@@ -37,12 +35,12 @@ namespace UnityEngine
 	public static class Physics
 	{
 		/// <summary>
-		/// The nearest collider box the ray enters, with the point and the normal of the face hit.
+		/// The nearest collider box the ray enters, with the normal of the face hit.
 		/// </summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			hitInfo = new RaycastHit();
-			bool found = false;
+			float nearest = float.PositiveInfinity;
 			foreach (Collider collider in colliders())
 			{
 				Bounds box = collider.bounds;
@@ -78,17 +76,17 @@ namespace UnityEngine
 					}
 					exit = Mathf.Min(exit, t1);
 				}
-				if (enterAxis >= 0 && enter >= 0f && enter <= exit && (!found || enter < hitInfo.distance))
+				if (enterAxis >= 0 && enter >= 0f && enter <= exit && enter < nearest)
 				{
 					Vector3 normal = Vector3.zero;
 					normal.x = enterAxis == 0 ? -Mathf.Sign(ray.direction.x) : 0f;
 					normal.y = enterAxis == 1 ? -Mathf.Sign(ray.direction.y) : 0f;
 					normal.z = enterAxis == 2 ? -Mathf.Sign(ray.direction.z) : 0f;
-					hitInfo = new RaycastHit { point = ray.GetPoint(enter), normal = normal, distance = enter, collider = collider };
-					found = true;
+					hitInfo = new RaycastHit { normal = normal, collider = collider };
+					nearest = enter;
 				}
 			}
-			return found;
+			return hitInfo.collider != null;
 		}
 
 		/// <summary>

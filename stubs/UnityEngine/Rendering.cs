@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		None = 0,
 		Depth = 1,
-		DepthNormals = 2,
 	}
 
 	public enum RenderTextureFormat
