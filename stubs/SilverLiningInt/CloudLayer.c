@@ -67,11 +67,21 @@ void layer_drift(CloudLayer *lay, double seconds)
 	lay->driftSouth += lay->windSouth * seconds;
 }
 
+/* The west and north edges of the layer's area, where the wind has carried it. */
+static double layer_west(const CloudLayer *lay)
+{
+	return lay->east + lay->driftEast - lay->width / 2;
+}
+
+static double layer_north(const CloudLayer *lay)
+{
+	return lay->south + lay->driftSouth - lay->length / 2;
+}
+
 /* The cell under east, south, or -1 outside the layer's area (an infinite or wrapping layer repeats it). */
 static int cell_at(const CloudLayer *lay, double east, double south)
 {
-	double de = east - (lay->east + lay->driftEast) + lay->width / 2;
-	double ds = south - (lay->south + lay->driftSouth) + lay->length / 2;
+	double de = east - layer_west(lay), ds = south - layer_north(lay);
 	int c, r;
 
 	if (lay->tops == NULL)
@@ -173,7 +183,7 @@ bool CloudLayerBindShadowMap(CloudLayer *lay, int stage, double *m)
 {
 	Atmosphere *atm = lay->atm;
 	double o[3], e[3], s[3], u[3], k = atm->unitScale;
-	double se = 0, ss = 0, west = lay->east + lay->driftEast - lay->width / 2, north = lay->south + lay->driftSouth - lay->length / 2;
+	double se = 0, ss = 0, west = layer_west(lay), north = layer_north(lay);
 	int i;
 
 	if (!lay->shadowMaps || stage < 0)
@@ -221,8 +231,8 @@ bool CloudLayerForceLightning(CloudLayer *lay)
 
 		if (lay->tops[cell] > 0)
 		{
-			double east = lay->east + lay->driftEast - lay->width / 2 + (cell % lay->columns + 0.5) * lay->cellSize;
-			double south = lay->south + lay->driftSouth - lay->length / 2 + (cell / lay->columns + 0.5) * lay->cellSize;
+			double east = layer_west(lay) + (cell % lay->columns + 0.5) * lay->cellSize;
+			double south = layer_north(lay) + (cell / lay->columns + 0.5) * lay->cellSize;
 			double p[3];
 
 			if (lay->listener != NULL)
