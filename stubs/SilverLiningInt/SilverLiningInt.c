@@ -85,6 +85,13 @@ void atm_observer(const Atmosphere *atm, double p[3])
 	}
 }
 
+static void put3(const double v[3], float *x, float *y, float *z)
+{
+	*x = (float)v[0];
+	*y = (float)v[1];
+	*z = (float)v[2];
+}
+
 /* A horizon-frame direction (x east, y up, z north) in world axes. */
 static void horizon_to_world(const Atmosphere *atm, const double d[3], float *x, float *y, float *z)
 {
@@ -96,16 +103,7 @@ static void horizon_to_world(const Atmosphere *atm, const double d[3], float *x,
 	{
 		w[i] = e[i] * d[0] + u[i] * d[1] - s[i] * d[2];
 	}
-	*x = (float)w[0];
-	*y = (float)w[1];
-	*z = (float)w[2];
-}
-
-static void put3(const double v[3], float *x, float *y, float *z)
-{
-	*x = (float)v[0];
-	*y = (float)v[1];
-	*z = (float)v[2];
+	put3(w, x, y, z);
 }
 
 static void update_ephemeris(Atmosphere *atm)
@@ -331,9 +329,7 @@ void GetFogSettings(Atmosphere *atm, float *density, float *r, float *g, float *
 	Conditions *c = &atm->conditions;
 
 	*density = c->fog ? (float)c->fogDensity : 0.0f;
-	*r = (float)c->fogColor[0];
-	*g = (float)c->fogColor[1];
-	*b = (float)c->fogColor[2];
+	put3(c->fogColor, r, g, b);
 }
 
 bool GetFogEnabled(Atmosphere *atm)
