@@ -94,8 +94,9 @@ namespace Tests.VoxelEditor
 			scene.VoxelCubeManager._uiManagerObject = null;
 			scene.Step(1);
 			scene.VoxelCubeManager.IsAllowEdit = true;
+			Assert.True(scene.VoxelCubeManager.onNew(1, 1, 1));
 			Assert.False(scene.VoxelCubeManager.isAbleToUpdateCamera());
-			Assert.False(scene.VoxelCubeManager.onExport(Path.GetTempFileName()));
+			Assert.False(scene.VoxelCubeManager.onExport(Path.Combine(Path.GetTempPath(), "never-written.cloud")));
 		}
 
 		[Fact]
