@@ -106,20 +106,6 @@ static void horizon_to_world(const Atmosphere *atm, const double d[3], float *x,
 	put3(w, x, y, z);
 }
 
-static void update_ephemeris(Atmosphere *atm)
-{
-	SkyWhenWhere *w = &atm->conditions.when;
-	double distance, p[3], e, s;
-
-	atm_observer(atm, p);
-	atm_world_to_local(atm, p, &e, &s, &w->altitude);
-	sky_sun_equatorial(w, &atm->sunRa, &atm->sunDec, &distance);
-	sky_moon_equatorial(w, &atm->moonRa, &atm->moonDec, &distance);
-	sky_sun_direction(w, atm->sunDir);
-	sky_moon_direction(w, atm->moonDir);
-	atm->moonDay = sky_moon_day(w->year, w->month, w->day);
-}
-
 static void update_lighting(Atmosphere *atm)
 {
 	Conditions *c = &atm->conditions;
@@ -133,6 +119,22 @@ static void update_lighting(Atmosphere *atm)
 		/* light pollution in W/m2 brightens the night sky */
 		atm->ambientColor[i] = fminf(1.0f, atm->ambientColor[i] + (float)(c->lightPollution * 0.01));
 	}
+}
+
+/* Sun and moon from the time, place and observer set, then the light they give. */
+static void update_ephemeris(Atmosphere *atm)
+{
+	SkyWhenWhere *w = &atm->conditions.when;
+	double distance, p[3], e, s;
+
+	atm_observer(atm, p);
+	atm_world_to_local(atm, p, &e, &s, &w->altitude);
+	sky_sun_equatorial(w, &atm->sunRa, &atm->sunDec, &distance);
+	sky_moon_equatorial(w, &atm->moonRa, &atm->moonDec, &distance);
+	sky_sun_direction(w, atm->sunDir);
+	sky_moon_direction(w, atm->moonDir);
+	atm->moonDay = sky_moon_day(w->year, w->month, w->day);
+	update_lighting(atm);
 }
 
 static bool sun_is_up(const Atmosphere *atm)
@@ -177,7 +179,6 @@ void *CreateAtmosphere(const char *company, const char *licence)
 	atm->camera[0] = atm->camera[5] = atm->camera[10] = atm->camera[15] = 1.0;
 	atm->projection[0] = atm->projection[5] = atm->projection[10] = atm->projection[15] = 1.0;
 	update_ephemeris(atm);
-	update_lighting(atm);
 	return atm;
 }
 
@@ -207,7 +208,6 @@ int InitializeAtmosphere(Atmosphere *atm, int renderer, const char *resourceDire
 	atm->renderer = renderer;
 	atm->rightHanded = rightHanded != 0;
 	update_ephemeris(atm);
-	update_lighting(atm);
 	return E_NOERROR;
 }
 
@@ -374,7 +374,6 @@ void DrawSky(Atmosphere *atm, int drawSky, int clearDepth)
 	atm->lastFrame = t;
 	atm->frames++;
 	update_ephemeris(atm);
-	update_lighting(atm);
 }
 
 void DrawObjects(Atmosphere *atm)
@@ -418,7 +417,6 @@ void ForceLightingRecompute(Atmosphere *atm)
 void UpdateEphemeris(Atmosphere *atm)
 {
 	update_ephemeris(atm);
-	update_lighting(atm);
 }
 
 void SetUpVector(Atmosphere *atm, double x, double y, double z)
