@@ -146,8 +146,8 @@ static double moon_lit(int moonDay)
 static void transmit(double height, double turbidity, double rgb[3])
 {
 	static const double k[3] = { 0.02, 0.05, 0.12 };
-	double e = asin(height < 0 ? 0 : height) * 180.0 / SKY_PI;
-	double mass = 1.0 / (sin(RAD(e)) + 0.50572 * pow(e + 6.07995, -1.6364));
+	double h = height < 0 ? 0 : height, e = asin(h) * 180.0 / SKY_PI;
+	double mass = 1.0 / (h + 0.50572 * pow(e + 6.07995, -1.6364));
 	int i;
 
 	for (i = 0; i < 3; i++)
