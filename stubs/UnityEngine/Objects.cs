@@ -215,14 +215,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>()
 		{
-			foreach (Component c in _components)
-			{
-				if (c is T)
-				{
-					return (T)(object)c;
-				}
-			}
-			return default(T);
+			return (T)(object)GetComponent(typeof(T));
 		}
 
 		public T[] GetComponents<T>()
