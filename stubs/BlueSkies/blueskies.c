@@ -562,7 +562,7 @@ int SDK_GetHorizonColor(float yaw, float pitch, float *r, float *g, float *b)
 	float rgb[3];
 
 	refresh();
-	sky_horizon_color(light.sun[1], light.moon[1], yaw - sky_azimuth(light.sun), pitch, rgb);
+	sky_horizon_color(light.sun, light.moon[1], yaw, pitch, rgb);
 	return giveColor(rgb, r, g, b);
 }
 

@@ -316,7 +316,7 @@ void GetHorizonColor(Atmosphere *atm, float yaw, float pitch, float *r, float *g
 	double haze = fmin(1.0, atm->hazeDensity);
 	int i;
 
-	sky_horizon_color(atm->sunDir[1], atm->moonDir[1], yaw - sky_azimuth(atm->sunDir), pitch, rgb);
+	sky_horizon_color(atm->sunDir, atm->moonDir[1], yaw, pitch, rgb);
 	for (i = 0; i < 3; i++)
 	{
 		rgb[i] = (float)(rgb[i] * (1.0 - haze) + atm->hazeColor[i] * haze);

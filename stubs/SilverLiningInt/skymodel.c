@@ -113,7 +113,8 @@ void sky_geographic_vector(const SkyWhenWhere *w, double ra, double dec, double 
 	sky_equatorial_vector(ra - sidereal_greenwich(w), dec, v);
 }
 
-double sky_azimuth(const double dir[3])
+/* Bearing in degrees (0 north, 90 east) of a horizon direction. */
+static double azimuth(const double dir[3])
 {
 	double az = atan2(dir[0], dir[2]) * 180.0 / SKY_PI;
 
@@ -200,16 +201,16 @@ void sky_ambient_color(double sunHeight, double moonHeight, int moonDay, float r
 	}
 }
 
-void sky_horizon_color(double sunHeight, double moonHeight, double yaw, double pitch, float rgb[3])
+void sky_horizon_color(const double sun[3], double moonHeight, double yaw, double pitch, float rgb[3])
 {
 	static const double day[3] = { 0.7, 0.8, 0.9 };
 	static const double zenith[3] = { 0.3, 0.45, 0.8 };
 	static const double glow[3] = { 0.8, 0.35, 0.1 };
 	static const double night[3] = { 0.02, 0.03, 0.06 };
-	double d = clamp01((sunHeight + 0.1) / 0.4);
+	double d = clamp01((sun[1] + 0.1) / 0.4);
 	double up = clamp01(sin(RAD(pitch)));
-	double toward = exp(-fabs(remainder(yaw, 360.0)) / 60.0);
-	double g = toward * (1.0 - up) * clamp01(1.0 + sunHeight / 0.15) * (1.0 - clamp01(sunHeight / 0.25));
+	double toward = exp(-fabs(remainder(yaw - azimuth(sun), 360.0)) / 60.0);
+	double g = toward * (1.0 - up) * clamp01(1.0 + sun[1] / 0.15) * (1.0 - clamp01(sun[1] / 0.25));
 	double m = clamp01(moonHeight / 0.3) * 0.05;
 	int i;
 

@@ -26,8 +26,6 @@ void sky_moon_direction(const SkyWhenWhere *w, double dir[3]);
 void sky_equatorial_vector(double ra, double dec, double v[3]);
 /* Unit direction in the Earth-fixed geographic frame (x lat 0 lon 0, y lat 0 lon 90 E, z north pole). */
 void sky_geographic_vector(const SkyWhenWhere *w, double ra, double dec, double v[3]);
-/* Bearing in degrees (0 north, 90 east) of a horizon direction. */
-double sky_azimuth(const double dir[3]);
 
 /* Age of the moon in whole days since the new moon, 0 to 29, at noon of the given date. */
 int sky_moon_day(int year, int month, int day);
@@ -36,7 +34,7 @@ int sky_moon_day(int year, int month, int day);
 void sky_sun_color(double sunHeight, double turbidity, float rgb[3]);
 void sky_moon_color(double moonHeight, int moonDay, float rgb[3]);
 void sky_ambient_color(double sunHeight, double moonHeight, int moonDay, float rgb[3]);
-/* yaw: degrees from the sun's bearing (callers subtract sky_azimuth of the sun), pitch: degrees above the horizon. */
-void sky_horizon_color(double sunHeight, double moonHeight, double yaw, double pitch, float rgb[3]);
+/* sun: its horizon direction; yaw: bearing of the view in degrees (0 north, 90 east), pitch: degrees above the horizon. */
+void sky_horizon_color(const double sun[3], double moonHeight, double yaw, double pitch, float rgb[3]);
 
 #endif
