@@ -471,13 +471,11 @@ namespace UnityEngine
 	/// </summary>
 	public static class Random
 	{
-		private static int _seed;
 		private static System.Random _random = new System.Random(0);
 
 		public static int seed
 		{
-			get { return _seed; }
-			set { _seed = value; _random = new System.Random(value); }
+			set { _random = new System.Random(value); }
 		}
 
 		public static float value { get { return (float)_random.NextDouble(); } }
@@ -485,11 +483,6 @@ namespace UnityEngine
 		public static float Range(float min, float max)
 		{
 			return min + (max - min) * value;
-		}
-
-		public static int Range(int min, int max)
-		{
-			return max > min ? _random.Next(min, max) : min;
 		}
 	}
 }
