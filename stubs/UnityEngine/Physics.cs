@@ -13,14 +13,14 @@ namespace UnityEngine
 		public abstract Bounds bounds { get; }
 	}
 
+	/// <summary>
+	/// The unit box of its object (a cube primitive's), centred on it.
+	/// </summary>
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; } = Vector3.zero;
-		public Vector3 size { get; set; } = Vector3.one;
-
 		public override Bounds bounds
 		{
-			get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); }
+			get { return new Bounds(transform.position, transform.lossyScale); }
 		}
 	}
 
