@@ -621,7 +621,7 @@ public class VoxelCubeManager : MonoBehaviour {
             addVoxel(_voxelAtMousePoint);
         } else if (_editSettings == BrushEditSettings.ERASE) {
             // HACK: do not delete the last voxel, it's an edge case
-            if (_voxelCubes.Count > 1) {
+            if (!_removedVoxels.Contains(_voxelAtMousePoint) && _voxelCubes.Count - _removedVoxels.Count > 1) {
                 _voxelAtMousePoint.GetComponent<Renderer>().enabled = false;
                 _removedVoxels.Add(_voxelAtMousePoint);
             }

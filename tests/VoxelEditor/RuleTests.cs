@@ -27,6 +27,19 @@ namespace Tests.VoxelEditor
 			Click(scene);
 			Assert.Equal(1, scene.VoxelCubeManager.getNumberOfVoxels());
 			Assert.True(Voxels(scene).Keys.Single().GetComponent<Renderer>().enabled);
+
+			// a sweep with the button held erases down to the last cube, not past it
+			scene = Editor(2, 1, 1);
+			scene.VoxelCubeManager.onEraseEdit();
+			Aim(Cell(0, 0, 0));
+			Mouse(scene, true, true);
+			Aim(Cell(1, 0, 0));
+			Mouse(scene, true);
+			Mouse(scene, false, false, true);
+			Mouse(scene, false);
+			Assert.Equal(1, scene.VoxelCubeManager.getNumberOfVoxels());
+			Assert.Equal(Cell(1, 0, 0), Voxels(scene).Keys.Single().transform.position);
+			Assert.True(Voxels(scene).Keys.Single().GetComponent<Renderer>().enabled);
 		}
 
 		[Fact]
