@@ -17,6 +17,7 @@ public class VoxelCubeManager : MonoBehaviour {
     private IList<GameObject> _removedVoxels = new List<GameObject>();
     private IList<GameObject> _editableVoxels = new List<GameObject>();
     private IList<GameObject> _selectedVoxels = new List<GameObject>();
+    private IDictionary<GameObject, int> _culledVoxels = new Dictionary<GameObject, int>();
     private GameObject _voxelAtMousePoint;
     private VoxelFileParser _voxelFileParser;
     private HilightManager _hiLightManager;
@@ -195,8 +196,8 @@ public class VoxelCubeManager : MonoBehaviour {
         }
 
         foreach (GameObject voxel in removedVoxels) {
+            _culledVoxels.Add(voxel, _voxelCubes[voxel]);
             _voxelCubes.Remove(voxel);
-            _removedVoxels.Add(voxel);
         }
     }
 
@@ -388,6 +389,13 @@ public class VoxelCubeManager : MonoBehaviour {
                 _previewManager.startPreview(_voxelCubes, viewPosition);
             } else {
                 _previewManager.stopPreview();
+
+                // bring back the interior voxels culled for the preview
+                foreach (KeyValuePair<GameObject, int> voxel in _culledVoxels) {
+                    voxel.Key.GetComponent<Renderer>().enabled = true;
+                    _voxelCubes.Add(voxel);
+                }
+                _culledVoxels.Clear();
             }
         }
     }
@@ -414,6 +422,12 @@ public class VoxelCubeManager : MonoBehaviour {
         _addedVoxels.Clear();
         _editableVoxels.Clear();
         _selectedVoxels.Clear();
+
+        // the interior voxels culled for a running preview go with the old model
+        foreach (GameObject voxel in _culledVoxels.Keys) {
+            Destroy(voxel);
+        }
+        _culledVoxels.Clear();
 
         resetVoxelCubeList();
     }

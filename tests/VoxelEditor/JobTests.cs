@@ -216,6 +216,8 @@ namespace Tests.VoxelEditor
 			scene.VoxelCubeManager.onPreview(false);
 			Assert.False(scene.PreviewManager.IsRunning);
 			Assert.Equal(before, clouds.getSizeOfManagedClouds());
+			Mouse(scene, false, false, true);
+			Assert.Equal(27, scene.VoxelCubeManager.getNumberOfVoxels());
 			Assert.All(Voxels(scene).Keys, v => Assert.True(v.GetComponent<Renderer>().enabled));
 		}
 
