@@ -199,7 +199,7 @@ namespace BlueSkies
             _time = new BlueSkiesTime();
 
             // setDate and setTime return false and change nothing on out-of-range input, which
-            // leaves a fresh BlueSkiesTime at its zeroed date and time; the results are ignored
+            // leaves a fresh BlueSkiesTime on 1 January 2000 at midnight; the results are ignored
             // here.
             _time.setDate(_year, _month, _day);
             _time.setTime(_hour, _minute, _seconds, _timeZone, _daylightSavingsTime);

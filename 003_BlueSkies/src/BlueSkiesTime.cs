@@ -14,10 +14,10 @@ namespace BlueSkies{
     /// </summary>
     public class BlueSkiesTime : IBlueSkiesTime
     {
-        // Separate day month year into separate components
-        private int _year = 0;
-        private int _month = 0;
-        private int _day = 0;
+        // Separate day month year into separate components; a clock starts on 1 January 2000
+        private int _year = 2000;
+        private int _month = 1;
+        private int _day = 1;
 
         private int _hour = 0;
         private int _minute = 0;
@@ -97,8 +97,7 @@ namespace BlueSkies{
                 // each call can drop up to a millisecond.
                 int milliseconds = (int)((_seconds - wholeSeconds) *1000);
 
-                // DateTime throws ArgumentOutOfRangeException if the fields are not a real date,
-                // such as February 31, which setDate accepts, or year 0 before any date is set.
+                // setDate stores only real dates of the years 1 to 9999, which DateTime holds.
                 // Example: 2011-12-31 23:59:59.5 plus 1 s gives 2012-01-01 00:00:00.5.
                 DateTime time = new DateTime(_year,_month,_day,_hour,_minute,wholeSeconds, milliseconds);
 
@@ -164,9 +163,9 @@ namespace BlueSkies{
 		public bool setDate(int year, int month, int day)
 		{
             bool validDate = false;
-			// Any year passes, and day is checked only against 31, so February 30 is stored; on
+			// Years 1 to 9999, and the day within its month, so February 30 is refused; on
 			// failure the old date stays.
-			if(month > 0 && month <= 12 && day > 0 && day <= 31)
+			if(year > 0 && year < 10000 && month > 0 && month <= 12 && day > 0 && day <= DateTime.DaysInMonth(year, month))
 			{
 				_year = year;
 				_month = month;

@@ -18,7 +18,9 @@ namespace BlueSkiesTests
 		[InlineData(2011, 13, 1, false)]
 		[InlineData(2011, 1, 0, false)]
 		[InlineData(2011, 1, 32, false)]
-		[InlineData(2011, 2, 31, true)]
+		[InlineData(2011, 2, 31, false)]
+		[InlineData(0, 1, 1, false)]
+		[InlineData(2012, 2, 29, true)]
 		public void ClockDateRangeCheckKeepsTheOldDate(int year, int month, int day, bool valid)
 		{
 			BlueSkiesTime time = new BlueSkiesTime();
