@@ -114,7 +114,7 @@ namespace BlueSkies
 
 			bool iterativeLerp = BlueSkiesManager.Instance()._moonIllusion;
 
-			if(iterativeLerp)
+			if(iterativeLerp && particles.Length > 0)
 			{
 				if(BlueSkiesManager.Instance().Atmosphere.isMoonRising())
 				{
