@@ -208,9 +208,9 @@ namespace BlueSkies
             // Retrieve points from SilverLining
             if (_cloudDescriptor.Type != 5u && _cloudDescriptor.Type != 7u)
             {
-                // The call's boolean result becomes _cloudGenerated, and update asks the generator
-                // for particles only while it is false.
-                _cloudGenerated = BlueSkiesManager.Instance().SilverLining.getCloudPoints(_uid, _cloudDescriptor.Origin, out _points);
+                // Fetched points leave _cloudGenerated false, so update has the generator build
+                // the particles from them; without points there is nothing to build.
+                _cloudGenerated = !BlueSkiesManager.Instance().SilverLining.getCloudPoints(_uid, _cloudDescriptor.Origin, out _points);
                 // Turns the flat component array into Vector3 points for the particle generator;
                 // these stay after _points is cleared.
                 _voxelPoints = CloudParticleSystemGenerator.componentsToPoints(_points); // Convert the points to floats we can use to generate a particle system
