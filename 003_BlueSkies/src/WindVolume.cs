@@ -201,7 +201,7 @@ namespace BlueSkies
 						//that it should be still be moving.  This will signal whether or not
 						//the cloud will actually move this frame since a higher wind speed
 						//layer may very well override our calculations.
-						falls_within = cloud.ParentCloudLayer.IsWindMoving;
+						cloud.ParentCloudLayer.IsWindMoving = falls_within;
 					}
 				}
 			}

@@ -215,7 +215,8 @@ namespace BlueSkiesTests
 			Assert.False(layer.IsWindMoving);
 			Assert.True(new WindVolume(0, 3000, 10, 0).contains(child));
 			Assert.True(layer.IsWindMoving);
-			Assert.True(new WindVolume(0, 100, 10, 0).contains(child));
+			Assert.False(new WindVolume(0, 100, 10, 0).contains(child));
+			Assert.False(layer.IsWindMoving);
 		}
 
 		[Fact]
