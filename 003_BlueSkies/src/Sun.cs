@@ -222,8 +222,8 @@ namespace BlueSkies
 
 		/// <summary>
 		/// Runs only when the manager's _moonIllusion is set and particles exist. While rising with
-		/// y ≥ 200 the counter shrinks by frame time. While not rising with y ≤ 400 it grows, then
-		/// is divided by _advanceTimeRate/1000. With a rate of 1000 the divisor is 1, so 4.5
+		/// y ≥ 200 the counter shrinks by frame time. While not rising with y ≤ 400 it grows by frame
+		/// time divided by _advanceTimeRate/1000. With a rate of 1000 the divisor is 1, so 4.5
 		/// seconds below 400 gives 4.5/9 = 0.5 and a size of 1.5 × base. In the other height ranges
 		/// the counter holds its value.
 		/// </summary>
@@ -243,8 +243,7 @@ namespace BlueSkies
 				}
 				else if (currentParticles[0].position.y <= 400.0f)
 				{
-					_sunTimeRate += Time.deltaTime;
-					_sunTimeRate /= ((BlueSkiesManager.Instance()._advanceTimeRate / 1000.0f));
+					_sunTimeRate += Time.deltaTime / ((BlueSkiesManager.Instance()._advanceTimeRate / 1000.0f));
 				}
 
 				if (_sunTimeRate < 0.0f)

@@ -257,14 +257,16 @@ namespace BlueSkiesTests
 			Assert.Equal(lit, scene.Sunlight.GetComponent<Light>().enabled);
 		}
 
-		[Fact]
-		public void SunLowInTheWestGrowsWithTheIllusion()
+		[Theory]
+		[InlineData("1000", 220.0f)]
+		[InlineData("2000", 210.0f)]
+		public void SunLowInTheWestGrowsWithTheIllusion(string rate, float size)
 		{
-			Scene scene = Scene.Load("_moonIllusion=true", "_advanceTimeRate=1000", "_hour=15");
+			Scene scene = Scene.Load("_moonIllusion=true", "_advanceTimeRate=" + rate, "_hour=15");
 			scene.Step(45);
 
 			Assert.False(M.Atmosphere.isSunRising());
-			Assert.Equal(220.0f, Particles(GameObject.Find("Sun"))[0].startSize, 0.01f);
+			Assert.Equal(size, Particles(GameObject.Find("Sun"))[0].startSize, 0.01f);
 		}
 
 		[Fact]
