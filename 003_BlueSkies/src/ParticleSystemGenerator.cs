@@ -281,7 +281,7 @@ namespace BlueSkies
 				}
 				
 				
-				if (_randomRotation == true)
+				else if (_randomRotation == true)
 				{ 
 					particles[i].rotation = UnityEngine.Random.value * 360.0f;
 				}
@@ -330,7 +330,7 @@ namespace BlueSkies
 			
 			//Compute the bounds as absolute values - since they are calculated
 			//from a 0,0,0 origin point, we have to create the bounds from our center 
-			//point (the particle system's coordinates).
+			//point (the particle system's own origin), twice as large as these extents.
 			maxBounds.x = Mathf.Abs(maxBounds.x);
 			maxBounds.y = Mathf.Abs(maxBounds.y);
 			maxBounds.z = Mathf.Abs(maxBounds.z);
@@ -340,7 +340,7 @@ namespace BlueSkies
 			
 			if (meshFilter != null)
 			{
-				meshFilter.sharedMesh.bounds = new Bounds(obj.transform.position, maxBounds);	
+				meshFilter.sharedMesh.bounds = new Bounds(Vector3.zero, maxBounds * 2.0f);	
 			}
 		}
 	}
