@@ -21,6 +21,7 @@ namespace  BlueSkies
 		public bool _allowPrecipitationFog = true;
 		private PRECIPITATION_TYPE _precipType;
 		private bool _underCloud;
+		private bool _forceUnderCloud;
 		
 		private const float _MIN_PRECIP_INTENSITY = 0; 
 		private const float _MAX_PRECIP_INTENSITY = 30;	
@@ -58,7 +59,7 @@ namespace  BlueSkies
 		/// <param name="underCloud"> Set to true to force the camera to appear as though it was within a cloud </param>
 		public void setUnderCloud (bool underCloud)
 		{
-			_underCloud = underCloud;
+			_forceUnderCloud = underCloud;
 		}
 		
 		/// <summary>
@@ -104,7 +105,7 @@ namespace  BlueSkies
 			
 			if (_hasPrecipitation)
 			{
-				_underCloud = BlueSkiesManager.Instance().CloudManager.isUnderPreciptitatingCloud(Camera.main.transform.position, ref currentCloud);
+				_underCloud = BlueSkiesManager.Instance().CloudManager.isUnderPreciptitatingCloud(Camera.main.transform.position, ref currentCloud) || _forceUnderCloud;
 				
 				switch (_precipType) {
 					case PRECIPITATION_TYPE.RAIN:
@@ -134,6 +135,10 @@ namespace  BlueSkies
 							{
 								updateFog(0);
 							}
+						}
+						else
+						{
+							updateFog(0);
 						}
 						
 						break;
