@@ -165,10 +165,10 @@ public class CloudManager : ICloudManager
 					  {
 					    ICloudDescriptor childDescriptor = _silverLiningInstance.getCloudDescriptor( childCloud );
 					  
-					    childDescriptor.StretchToHorizon = descriptor.StretchToHorizon;
-					  
-						  if ( descriptor != null)
+						  if ( childDescriptor != null)
 						  {
+						    childDescriptor.StretchToHorizon = descriptor.StretchToHorizon;
+					  
 						    ICloud child = new Cloud(childDescriptor, childCloud);
 						    child.initialize();
 						    

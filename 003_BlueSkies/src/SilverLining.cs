@@ -150,6 +150,7 @@ namespace BlueSkies
 		public void shutdown()
 		{
 			SDK_ShutdownSilverLining();
+			_isInitialized = false;
 		}
 
 		public void update(IBlueSkiesTime time, Vector3 position)
@@ -314,8 +315,10 @@ namespace BlueSkies
 			ICloudDescriptor descriptor = null;
 			uint type = 0, puffSize = 0;
 			float dimensX = 0.0f, dimensY = 0.0f, dimensZ = 0.0f, originX = 0.0f, originY = 0.0f, originZ = 0.0f;
-			SDK_GetCloudDescriptor(id, out type, out puffSize, out dimensX, out dimensY, out dimensZ, out originX, out originY, out originZ);
-			descriptor = new CloudDescriptor(type, puffSize, new Vector3(dimensX, dimensY,dimensZ), new Vector3(originX, originY, originZ), false);
+			if(SDK_GetCloudDescriptor(id, out type, out puffSize, out dimensX, out dimensY, out dimensZ, out originX, out originY, out originZ))
+			{
+				descriptor = new CloudDescriptor(type, puffSize, new Vector3(dimensX, dimensY,dimensZ), new Vector3(originX, originY, originZ), false);
+			}
 			return descriptor;
 		}
 
@@ -587,6 +590,7 @@ namespace BlueSkies
 				objHorizonColor[0] = r;
 				objHorizonColor[1] = g;
 				objHorizonColor[2] = b;
+				objHorizonColor[3] = 1.0f;
 			}
 
 			return objHorizonColor;
