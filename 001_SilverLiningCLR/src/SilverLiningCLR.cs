@@ -133,8 +133,11 @@ namespace SilverLiningCLR
 		
 		public void Free()
 		{ 			
-			if (Atmosphere != null) 
+			if (Atmosphere != IntPtr.Zero) 
+			{
 				DeleteAtmosphere( Atmosphere );
+				Atmosphere = IntPtr.Zero;
+			}
 		}
 		
 		public InitializeErrors Initialize(Renderer renderer, string ResourceDirectoryPath, bool RightHanded, IntPtr env)
@@ -149,6 +152,7 @@ namespace SilverLiningCLR
 				float a = 1.0f;
 				float b, g, r;
 				unsafe { GetSunOrMoonColor( Atmosphere, &r, &g, &b ); }
+				r = Math.Min(r, 1.0f); g = Math.Min(g, 1.0f); b = Math.Min(b, 1.0f);
 				return Color.FromArgb(
 					(int)(a * 255.0f) << 24 |
 					(int)(r * 255.0f) << 16 |
@@ -171,6 +175,7 @@ namespace SilverLiningCLR
 				float a = 1.0f;
 				float b, g, r;
 				unsafe { GetAmbientColor(Atmosphere, &r, &g, &b); }
+				r = Math.Min(r, 1.0f); g = Math.Min(g, 1.0f); b = Math.Min(b, 1.0f);
 				return Color.FromArgb(
 					(int)(a * 255.0f) << 24 |
 					(int)(r * 255.0f) << 16 |
@@ -184,6 +189,7 @@ namespace SilverLiningCLR
 			float a = 1.0f;
 			float b, g, r;
 			unsafe { GetHorizonColor(Atmosphere, yaw, pitch, &r, &g, &b); }
+			r = Math.Min(r, 1.0f); g = Math.Min(g, 1.0f); b = Math.Min(b, 1.0f);
 			return Color.FromArgb(
 				(int)(a * 255.0f) << 24 |
 				(int)(r * 255.0f) << 16 |
@@ -292,6 +298,7 @@ namespace SilverLiningCLR
 				float a = 1.0f;
 				float b, g, r;
 				unsafe { GetSunColor(Atmosphere, &r, &g, &b); }
+				r = Math.Min(r, 1.0f); g = Math.Min(g, 1.0f); b = Math.Min(b, 1.0f);
 				return Color.FromArgb(
 					(int)(a * 255.0f) << 24 |
 					(int)(r * 255.0f) << 16 |
@@ -307,6 +314,7 @@ namespace SilverLiningCLR
 				float a = 1.0f;
 				float b, g, r;
 				unsafe { GetMoonColor(Atmosphere, &r, &g, &b); }
+				r = Math.Min(r, 1.0f); g = Math.Min(g, 1.0f); b = Math.Min(b, 1.0f);
 				return Color.FromArgb(
 					(int)(a * 255.0f) << 24 |
 					(int)(r * 255.0f) << 16 |
@@ -317,10 +325,11 @@ namespace SilverLiningCLR
 
 		public float MoonLuminanceLux {
 	   		get {
+			   bool hdr = GetHDREnabled(Atmosphere);
 			   EnableHDR(Atmosphere, true);
 			   float r, g, b;
 			   unsafe { GetMoonColor(Atmosphere, &r, &g, &b); }
-			   EnableHDR(Atmosphere, false);
+			   EnableHDR(Atmosphere, hdr);
 			   return (0.1762f * r + 0.8130f * g + 0.0108f * b) * 1000.0f;
 		   	}
 		}

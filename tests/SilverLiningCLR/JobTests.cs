@@ -122,6 +122,11 @@ namespace Tests.SilverLiningCLR
 			float sunYaw = (float)(Math.Atan2(x, -z) * 180 / Math.PI);
 			Color toward = dusk.HorizonColor(sunYaw, 0), away = dusk.HorizonColor(sunYaw + 180, 0);
 			Assert.True(toward.R - toward.B > away.R - away.B);
+			// With HDR on the sun is brighter than white: each channel stops at 255 and HDR stays on.
+			day.HDR = true;
+			Assert.Equal(Color.White.ToArgb(), day.SunColor.ToArgb());
+			Assert.Equal(0f, day.MoonLuminanceLux);
+			Assert.True(day.HDR);
 			day.Free();
 			dusk.Free();
 			night.Free();
