@@ -187,22 +187,12 @@ namespace BlueSkies
 					falls_within = _minAltitude <= cloudHeight &&
 						((_maxAltitude + cloudDimensions) >= cloudHeight);
 					
-					if (cloud.ParentCloudLayer.IsWindMoving == false)
-					{
-						//If the cloud layer thinks it isn't moving, we need to check
-						//and see if it should be moving or not.  Obviously, if it is
-						//moving because a puff is partly within it, then we need to
-						//turn its flag on (even though we do it every frame).
-						cloud.ParentCloudLayer.IsWindMoving = falls_within;
-					}
-					else
-					{
-						//Cloud thinks it is moving but we need to check whether we agree
-						//that it should be still be moving.  This will signal whether or not
-						//the cloud will actually move this frame since a higher wind speed
-						//layer may very well override our calculations.
-						cloud.ParentCloudLayer.IsWindMoving = falls_within;
-					}
+					//Whether or not the cloud layer thinks it is moving, we check
+					//and see if it should be moving or not.  Obviously, if it is
+					//moving because a puff is partly within it, then we need to
+					//turn its flag on (even though we do it every frame), and off
+					//once we no longer agree that it should still be moving.
+					cloud.ParentCloudLayer.IsWindMoving = falls_within;
 				}
 			}
 			
