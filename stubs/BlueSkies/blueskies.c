@@ -1,4 +1,4 @@
-/* Stand-in for the native sky API (libBlueSkies, the SDK_* calls of 003_BlueSkies/src/SilverLining.cs): holds what is set, computes what is asked, draws nothing. */
+/* Stand-in for the native sky API (libBlueSkies, the SDK_* calls of BlueSkies/src/SilverLining.cs): holds what is set, computes what is asked, draws nothing. */
 #include <math.h>
 #include <stdint.h>
 #include <stdio.h>

@@ -7,7 +7,7 @@ namespace SilverLiningExample
 {
 	public static class Program
 	{
-		// e.g. dotnet run --project 001_SilverLiningCLR/Example -- /tmp 47.6 -122.3 2024-06-21 12:00 PST dst
+		// e.g. dotnet run --project SilverLiningCLR/Example -- /tmp 47.6 -122.3 2024-06-21 12:00 PST dst
 		public static int Main(string[] args)
 		{
 			if (args.Length < 6)
