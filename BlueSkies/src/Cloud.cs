@@ -206,7 +206,7 @@ namespace BlueSkies
         public void initialize()
         {
             // Retrieve points from SilverLining
-            if (_cloudDescriptor.Type != 5u && _cloudDescriptor.Type != 7u)
+            if (_cloudDescriptor.Type != (uint)CloudType.CIRRUS && _cloudDescriptor.Type != (uint)CloudType.NO_CLOUD_TYPE)
             {
                 // Fetched points leave _cloudGenerated false, so update has the generator build
                 // the particles from them; without points there is nothing to build.
@@ -258,7 +258,7 @@ namespace BlueSkies
                   updateCloudBounds();
 
                   // Cirrus clouds are skipped. Otherwise build the particle system once the points are available
-                  if (_cloudDescriptor.Type != 5u && !_cloudGenerated)
+                  if (_cloudDescriptor.Type != (uint)CloudType.CIRRUS && !_cloudGenerated)
                   {
                       // SilverLining had all of the cloud points generated, clouds are being generated and getCloudVertices is working
                       // overlay a cloud particle system on top of the billboard cluser for visuals.
@@ -290,11 +290,11 @@ namespace BlueSkies
         {
             // Type 5 goes under the cirrus parent, type 4 under the stratus parent and every other
             // type under the cumulus parent; the GameObject must already be set.
-            if (_cloudDescriptor.Type == 5u)
+            if (_cloudDescriptor.Type == (uint)CloudType.CIRRUS)
             {
                 _cloudObject.transform.parent = BlueSkiesManager.Instance().CloudManager.getCirrusParent().transform;
             }
-            else if (_cloudDescriptor.Type == 4u)
+            else if (_cloudDescriptor.Type == (uint)CloudType.STRATUS)
             {
                 _cloudObject.transform.parent = BlueSkiesManager.Instance().CloudManager.getStratusParent().transform;
             }  
@@ -315,7 +315,7 @@ namespace BlueSkies
             // place a 100 meters in front of camera
             Vector3 updatedPosition = Camera.main.transform.forward * distance;
 
-            ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).transform.position = Camera.main.transform.position + updatedPosition;
+            _cloudObject.GetComponent<ParticleSystem>().transform.position = Camera.main.transform.position + updatedPosition;
            
         }
        
@@ -328,8 +328,7 @@ namespace BlueSkies
             // age stays put.
             if (_cloudDescriptor.IsAging && BlueSkiesManager.Instance()._advanceTime)
             {
-                float updatedTime = Time.deltaTime;
-                _timeAlive += updatedTime * BlueSkiesManager.Instance()._advanceTimeRate;
+                _timeAlive += Time.deltaTime * BlueSkiesManager.Instance()._advanceTimeRate;
                 // Example: PuffSize 100, Lifetime 600 and rate 300 give 300 sky seconds per real
                 // second, so size 50 after one second and 0 after two; Lerp clamps, so it then
                 // stays 0. Lifetime must be positive for the ratio to mean anything.
@@ -372,13 +371,13 @@ namespace BlueSkies
                     cameraMSL = 50;
                 }
 
-                //camera distance to the horizon calculated from cameraHeight
-                float cameraDistanceToHorizon = r + cameraMSL;
+                //camera distance from the earth's center calculated from cameraHeight
+                float cameraDistanceFromEarthCenter = r + cameraMSL;
                 // Distance to the horizon from height h is sqrt((r + h)^2 - r^2); at the 50 m
                 // floor that is roughly 25 km, making deltaD roughly 50 km.
-                float cameraDistance = Mathf.Sqrt((cameraDistanceToHorizon * cameraDistanceToHorizon) - (r * r));
+                float horizonDistance = Mathf.Sqrt((cameraDistanceFromEarthCenter * cameraDistanceFromEarthCenter) - (r * r));
                 // get Delta D by multiplying total distance by 2
-                float deltaD = cameraDistance * 2;
+                float deltaD = horizonDistance * 2;
 
                 // calculate how far away corners of cloud are from camera on xz axis.
                 float distance = Mathf.Sqrt(Mathf.Pow((cloudOrigin.x - cameraOrigin.x), 2) + Mathf.Pow((cloudOrigin.z - cameraOrigin.z), 2));
@@ -478,9 +477,9 @@ namespace BlueSkies
                     // voxel sampling on a three dimensional grid.
                     // For very thin clouds, this method looks okay, but as greater sizes and decreased dithering occur artifacts
                     // are noticeable everywhere.
-                    if (_cloudDescriptor.Type == 0u ||
-                        _cloudDescriptor.Type == 1u ||
-                        _cloudDescriptor.Type == 2u)
+                    if (_cloudDescriptor.Type == (uint)CloudType.CUMULUS_CONGESTUS ||
+                        _cloudDescriptor.Type == (uint)CloudType.CUMULUS_MEDIOCRIS ||
+                        _cloudDescriptor.Type == (uint)CloudType.CUMULONIMBUS)
                     {
                         // Static clouds: Circumvent unproductive calls to SilverLining, and use sprite depths
                         // from the atlas for more accurate shading. 
@@ -489,11 +488,11 @@ namespace BlueSkies
                             // Only create these points the first time
                             if (firstTime)
                             {
-                                float randomPosition = ((UnityEngine.Random.value - 0.5f) * (_currentPuffSize * 0.2f));
+                                float randomSizeOffset = ((UnityEngine.Random.value - 0.5f) * (_currentPuffSize * 0.2f));
                                 // One size for all particles: a puff size of 100 gives an offset
                                 // between -10 and 10 and a size between about 254 and 311, or
                                 // 282.8 with no offset.
-                                float size = (_currentPuffSize + randomPosition) * 1.414f * 2;
+                                float size = (_currentPuffSize + randomSizeOffset) * 1.414f * 2;
 
                                 // Billboard point starting color and rotation.
                                 for (int i = 0; i < _particles.Length; i++)
@@ -566,7 +565,7 @@ namespace BlueSkies
                 // Sent once per cloud. Renderer.material gives this renderer its own material
                 // instance, so values set by these helpers affect only this cloud.
                 float ambientBoost = 0.7f;
-                ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).GetComponent<Renderer>().material.SetFloat("ambientBoost", ambientBoost);
+                _cloudObject.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetFloat("ambientBoost", ambientBoost);
                 _updateAmbient = false;
             }
         }
@@ -583,7 +582,7 @@ namespace BlueSkies
             {
                 // Alpha is dropped; SetVector widens the Vector3 to a Vector4 with w 0.
                 Vector3 unityVec = new Vector3(updatedAmbientColor.r, updatedAmbientColor.g, updatedAmbientColor.b);
-                ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).GetComponent<Renderer>().material.SetVector("ambient", unityVec);
+                _cloudObject.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetVector("ambient", unityVec);
                 _ambientColor = updatedAmbientColor;
             }
         }
@@ -595,17 +594,17 @@ namespace BlueSkies
             // makes the same choice, so color and direction match.
             if(!BlueSkiesManager.Instance().Atmosphere.isSunBelowHorizon())
             {
-                updatedColor = (Color)BlueSkiesManager.Instance().Atmosphere.SunColor;
+                updatedColor = BlueSkiesManager.Instance().Atmosphere.SunColor;
             }
             else
             {
-                updatedColor = (Color)BlueSkiesManager.Instance().Atmosphere.MoonColor;
+                updatedColor = BlueSkiesManager.Instance().Atmosphere.MoonColor;
             }
 
             if (_lightColor != updatedColor)
             {
                 Vector3 unityVec = new Vector3(updatedColor.r, updatedColor.g, updatedColor.b);
-                ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).GetComponent<Renderer>().material.SetVector("lightColor", unityVec);
+                _cloudObject.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetVector("lightColor", unityVec);
                 _lightColor = updatedColor;
             }
         }
@@ -625,7 +624,7 @@ namespace BlueSkies
 
             if (_lightDirection != updatedVec)
             {
-                ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).GetComponent<Renderer>().material.SetVector("lightDir", updatedVec);
+                _cloudObject.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetVector("lightDir", updatedVec);
                 _lightDirection = updatedVec;
             }
         }
@@ -641,7 +640,7 @@ namespace BlueSkies
             float updatedExtinction = BlueSkiesManager.Instance()._extinction;
             if (_extinction != updatedExtinction)
             {
-                ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).GetComponent<Renderer>().material.SetFloat("extinction", updatedExtinction);
+                _cloudObject.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetFloat("extinction", updatedExtinction);
                 _extinction = updatedExtinction;
             }
         }
@@ -655,7 +654,7 @@ namespace BlueSkies
 
             if (_fog != updatedFog)
             {
-                ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).GetComponent<Renderer>().material.SetColor("fog", updatedFog);
+                _cloudObject.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetColor("fog", updatedFog);
                 _fog = updatedFog;
             }
         }
@@ -671,7 +670,7 @@ namespace BlueSkies
             // The value is fixed, so it is sent on the first visible update only.
             if (_fade != newFade)
             {
-                ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).GetComponent<Renderer>().material.SetFloat("fade", newFade);
+                _cloudObject.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetFloat("fade", newFade);
                 _fade = newFade;
             }
         }
@@ -680,10 +679,10 @@ namespace BlueSkies
         {
             // updatePosition has already set this transform during this update, so the value
             // matches _position.
-            Vector3 updatedPosition = ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).transform.position;
+            Vector3 updatedPosition = _cloudObject.GetComponent<ParticleSystem>().transform.position;
             if (_cloudPosition != updatedPosition)
             {
-                ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).GetComponent<Renderer>().material.SetVector("cloudPos", updatedPosition);
+                _cloudObject.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetVector("cloudPos", updatedPosition);
                 _cloudPosition = updatedPosition;
             }
             
@@ -695,7 +694,7 @@ namespace BlueSkies
 
             if (_minPhase != updatedPhase)
             {
-                ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).GetComponent<Renderer>().material.SetFloat("minPhase", updatedPhase);
+                _cloudObject.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetFloat("minPhase", updatedPhase);
                 _minPhase = updatedPhase;
             }
         }
@@ -705,7 +704,7 @@ namespace BlueSkies
             float updatedPhase = BlueSkiesManager.Instance()._maxPhase;
             if (_maxPhase != updatedPhase)
             {
-                ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).GetComponent<Renderer>().material.SetFloat("maxPhase", updatedPhase);
+                _cloudObject.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetFloat("maxPhase", updatedPhase);
                 _maxPhase = updatedPhase;
             }
         }
@@ -727,7 +726,7 @@ namespace BlueSkies
 
             if (_cloudBounds != cloudBounds)
             {
-                ((ParticleSystem)_cloudObject.GetComponent<ParticleSystem>()).GetComponent<Renderer>().material.SetVector("cloudBounds", cloudBounds);
+                _cloudObject.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetVector("cloudBounds", cloudBounds);
                 _cloudBounds = cloudBounds;
             }
         }

@@ -26,7 +26,7 @@ public class CloudLayer : ICloudLayer
 
 	public CloudLayer(ICloudLayerDescriptor descriptor, UInt64 uid)
 	{
-	  _layerObject        = new GameObject( Enum.GetName(typeof(CloudType), descriptor.Type) + " " + "Layer" );
+	  _layerObject        = new GameObject( Enum.GetName(typeof(CloudType), descriptor.Type) + " Layer" );
     _layerObject.transform.position = descriptor.Origin;
     _layerObject.transform.localScale = descriptor.Dimensions;
     _layerDescriptor    = descriptor;
@@ -70,11 +70,11 @@ public class CloudLayer : ICloudLayer
       foreach ( ICloud cloud in _clouds )
       {
         Vector3 cloudPosition   = cloud.Position;
-        Vector3 layerPosition   = cloud.CloudDescriptor.Origin;
+        Vector3 cloudOrigin     = cloud.CloudDescriptor.Origin;
         
         if ( layerBounds.Contains( cloudPosition ) == false)
         {
-          Vector3 repositionVector  = ( cloudPosition - layerPosition ).normalized;
+          Vector3 repositionVector  = ( cloudPosition - cloudOrigin ).normalized;
           
           repositionVector         *= -1.0f;
         }

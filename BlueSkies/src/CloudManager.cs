@@ -59,7 +59,7 @@ public class CloudManager : ICloudManager
 		    ICloud cloud     = new Cloud(descriptor, uid);
 		    cloud.initialize();
 		    
-      	if ( (cloud.CloudDescriptor.Type != 5) && (cloud.CloudDescriptor.Type != 4) )
+      	if ( (cloud.CloudDescriptor.Type != (uint)CloudType.CIRRUS) && (cloud.CloudDescriptor.Type != (uint)CloudType.STRATUS) )
       	{
     	    _cumulusGenerator      = new CloudParticleSystemGenerator();
     	    
@@ -76,7 +76,7 @@ public class CloudManager : ICloudManager
 				    Debug.Log( _silverLiningInstance.getLastError() );
 				  }
         }
-        else if ( cloud.CloudDescriptor.Type == 5 )
+        else if ( cloud.CloudDescriptor.Type == (uint)CloudType.CIRRUS )
         {
           Vector3[] points = new Vector3[] { descriptor.Origin };
           
@@ -112,7 +112,7 @@ public class CloudManager : ICloudManager
 		    cloud.TextureAtlas= textureAtlas;
         cloud.StartingColor = startingColor;		    
         
-      	if ( (cloud.CloudDescriptor.Type != 5) && (cloud.CloudDescriptor.Type != 4) )
+      	if ( (cloud.CloudDescriptor.Type != (uint)CloudType.CIRRUS) && (cloud.CloudDescriptor.Type != (uint)CloudType.STRATUS) )
       	{
     	    _cumulusGenerator      = new CloudParticleSystemGenerator();
     	    
@@ -122,7 +122,7 @@ public class CloudManager : ICloudManager
 					    
 				  _clouds.Add(cloud);
 				}
-        else if ( cloud.CloudDescriptor.Type == 5 )
+        else if ( cloud.CloudDescriptor.Type == (uint)CloudType.CIRRUS )
         {
           _cirrusGenerator.generateParticleSystem(ref cloud, points);
           
@@ -150,7 +150,7 @@ public class CloudManager : ICloudManager
 		  {
 		    ICloudLayer layer    = new CloudLayer(descriptor, uid);
 		      
-      	if ( descriptor.Type != 5 )
+      	if ( descriptor.Type != (uint)CloudType.CIRRUS )
   	    {
   	    	_cumulusGenerator      = new CloudParticleSystemGenerator();
 			

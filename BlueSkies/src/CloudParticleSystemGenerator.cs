@@ -32,7 +32,7 @@ public class CloudParticleSystemGenerator : ICloudParticleSystemGenerator
 			return;
 		}
 		
-		_particleSize       = (float)(cloud.CloudDescriptor.PuffSize);
+		_particleSize       = cloud.CloudDescriptor.PuffSize;
 
     GameObject psObject   = null;
 
@@ -123,7 +123,7 @@ public class CloudParticleSystemGenerator : ICloudParticleSystemGenerator
     
     ParticleSystem.MinMaxCurve    curve     = new ParticleSystem.MinMaxCurve();
     
-    curve.constantMax = (float)numParticles;
+    curve.constantMax = numParticles;
     
     emission.rate  = curve;
 	}

@@ -471,12 +471,10 @@ namespace BlueSkies
 			
 			sunPosition = new Vector3();
 			
-			Vector3 tmpPosition;
 			float x, y, z;
 			if(SDK_GetSunDirection(out x, out y, out z))
 			{
-				tmpPosition = new Vector3(x, y, z);
-				sunPosition = tmpPosition * distance;
+				sunPosition = new Vector3(x, y, z) * distance;
 			}
 			else
 			{
@@ -487,14 +485,14 @@ namespace BlueSkies
 
 		public Vector3 getMoonDirection()
 		{
-			Vector3 position;
+			Vector3 direction;
 			
-			position = new Vector3();
-			if(!SDK_GetMoonDirection(out position.x, out position.y, out position.z))
+			direction = new Vector3();
+			if(!SDK_GetMoonDirection(out direction.x, out direction.y, out direction.z))
 			{
 				Debug.LogError("Failed to retrieve Moon direction from SDK");
 			}
-			return position;		
+			return direction;		
 		}
 
 		public Vector3 getMoonPosition(float distance)
@@ -503,12 +501,10 @@ namespace BlueSkies
 			
 			moonPosition = new Vector3();
 			
-			Vector3 tmpPosition;
 			float x, y, z;
 			if(SDK_GetMoonDirection(out x, out y, out z))
 			{
-				tmpPosition = new Vector3(x, y, z);
-				moonPosition = tmpPosition * distance;
+				moonPosition = new Vector3(x, y, z) * distance;
 			}
 			else
 			{
@@ -603,16 +599,12 @@ namespace BlueSkies
 
 		public int addWind(double minAltitude, double maxAltitude, double windSpeed, double bearing)
 		{
-			int id = 0;
-			id = SDK_AddWind(minAltitude, maxAltitude, windSpeed, bearing);
-			return id;
+			return SDK_AddWind(minAltitude, maxAltitude, windSpeed, bearing);
 		}
 		
 		public bool removeWind(int id)
 		{
-			bool success = false;
-			success = SDK_RemoveWind(id);
-			return success;
+			return SDK_RemoveWind(id);
 		}
 		
 		public void clearWinds()
