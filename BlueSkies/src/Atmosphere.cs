@@ -66,7 +66,7 @@ namespace BlueSkies
 
 		public bool isSunBelowHorizon()
 		{
-			bool belowHorizon = false;;
+			bool belowHorizon = false;
 
 			if(_sun != null)
 			{
@@ -77,7 +77,7 @@ namespace BlueSkies
 		
 		public bool isMoonBelowHorizon()
 		{
-			bool belowHorizon = false;;
+			bool belowHorizon = false;
 			
 			if(_moon != null)
 			{

@@ -50,8 +50,7 @@ namespace BlueSkies{
             // Fields are XORed with seconds and zone truncated to int, so clocks that differ only
             // in fractions share a hash; equal clocks always hash alike because == compares every
             // field.
-            int hash = _year ^ _month ^ _day ^ (_isDaylightSavingsTime ? 1 : 0) ^ _hour ^ _minute ^ (int)_seconds ^ (int)_timeZone;
-            return hash;
+            return _year ^ _month ^ _day ^ (_isDaylightSavingsTime ? 1 : 0) ^ _hour ^ _minute ^ (int)_seconds ^ (int)_timeZone;
         }
 
         // OVERRIDE
@@ -123,13 +122,13 @@ namespace BlueSkies{
 		{
 			// Example: 14:30:00 local with zone -8 and daylight saving on gives 14.5, then 13.5,
 			// then 21.5 hours universal time.
-			double hour = (double)_hour + (_minute + _seconds / 60.0) / 60.0;
+			double hour = _hour + (_minute + _seconds / 60.0) / 60.0;
 			if(_isDaylightSavingsTime)
 				hour--;
 			
 			hour -= _timeZone;
 			
-			double num = (double)_day + hour / 24.0;
+			double fractionalDay = _day + hour / 24.0;
 			double year, month;
 			if(_month < 3)										// January and February count as months 13 and 14
 			{													// of the previous year
@@ -143,21 +142,21 @@ namespace BlueSkies{
 			}
 			
 			// Trace for 2000-01-01 at 00:00 UT: year 1999 and month 13 give 1720996.5 - 19 + 4 +
-			// 730134 + 428 = 2451543.5, minus 2451545 is -1.5, and adding num 1.0 leaves -0.5
+			// 730134 + 428 = 2451543.5, minus 2451545 is -1.5, and adding fractionalDay 1.0 leaves -0.5
 			// days, so the epoch falls at noon of that day.
 			double n = 1720996.5 - Math.Floor(year / 100.0) + Math.Floor(year / 400.0) + Math.Floor(365.25 * year) + 
 				Math.Floor(30.6001 * (month + 1.0));
 			
 			n -= 2451545.0;
 			
-			double day = n + num;	// count of days since epoch, including fractional part of current day
+			double day = n + fractionalDay;	// count of days since epoch, including fractional part of current day
 			
 			if(terrestrialTime)
 				day += 64.0 / 86400.0;	// TD is UT +64 seconds in 2009; drifts by about a second every two years.
 			
 			// 36525 days make one Julian century, so -0.5 days becomes about -0.0000137.
 			day /= 36525.0;
-			return (double)day;
+			return day;
 		}
 
 		public bool setDate(int year, int month, int day)

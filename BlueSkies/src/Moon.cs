@@ -97,14 +97,14 @@ namespace BlueSkies
 				_moonLight.GetComponent<Light>().enabled = _color.g > 0.0f;
 				_moonLight.GetComponent<Light>().intensity = Mathf.Sin(_moonDay * Mathf.PI / _moonTextures.Length);
 				_moonLight.transform.position = this.getPosition();
-				_moonLight.transform.LookAt((Vector3)BlueSkiesManager.Instance().SilverLining.getMoonDirection());
+				_moonLight.transform.LookAt(BlueSkiesManager.Instance().SilverLining.getMoonDirection());
 			}
 		}
 
 		protected override Vector3 getPosition()
 		{
-			Vector3 position = _position = BlueSkiesManager.Instance().SilverLining.getMoonPosition(_CELESTIAL_DISTANCE);
-			return position;
+			_position = BlueSkiesManager.Instance().SilverLining.getMoonPosition(_CELESTIAL_DISTANCE);
+			return _position;
 		}
 
 		private void lerpSize()
@@ -112,9 +112,7 @@ namespace BlueSkies
 			ParticleSystem.Particle[] particles = new ParticleSystem.Particle[_gameObject.GetComponent<ParticleSystem>().particleCount];
 			_gameObject.GetComponent<ParticleSystem>().GetParticles(particles);
 
-			bool iterativeLerp = BlueSkiesManager.Instance()._moonIllusion;
-
-			if(iterativeLerp && particles.Length > 0)
+			if(BlueSkiesManager.Instance()._moonIllusion && particles.Length > 0)
 			{
 				if(BlueSkiesManager.Instance().Atmosphere.isMoonRising())
 				{

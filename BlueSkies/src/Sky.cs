@@ -107,14 +107,13 @@ namespace BlueSkies
 
 
             // Move the skydome in front of the camera
-            Vector3 objects = Camera.main.transform.forward * distInfrontCamera;
-            _skyDome.transform.position = Camera.main.transform.position + objects;
+            Vector3 offset = Camera.main.transform.forward * distInfrontCamera;
+            _skyDome.transform.position = Camera.main.transform.position + offset;
         }
 
         void updateTheColor()
         {
-            Color test = Color.cyan;
-            _skyDome.GetComponent<Renderer>().material.SetColor("theColor", test);
+            _skyDome.GetComponent<Renderer>().material.SetColor("theColor", Color.cyan);
         }
 
         /// <summary>

@@ -72,9 +72,9 @@ namespace BlueSkies
 		/// </summary>
 		public override bool initialize(string prefab)
 		{
-			bool _return = base.initialize(prefab);
+			bool success = base.initialize(prefab);
 
-			if (_return)
+			if (success)
 			{
 				// This base size is the lower end of the blend in lerpSize.
 				_size = BlueSkiesManager.Instance()._sunSize;
@@ -82,12 +82,12 @@ namespace BlueSkies
 				if (_sunLight == null)
 				{
 					Debug.LogError("Failed to locate 'Sunlight' GameObject");
-					_return = false;
+					success = false;
 				}
 				// May be null. updateColor checks for that before writing to it.
 				_sunShafts = BlueSkiesManager.Instance().SunShafts;
 			}
-			return _return;
+			return success;
 		}
 
 		public override void update()
@@ -243,7 +243,7 @@ namespace BlueSkies
 				}
 				else if (currentParticles[0].position.y <= 400.0f)
 				{
-					_sunTimeRate += Time.deltaTime / ((BlueSkiesManager.Instance()._advanceTimeRate / 1000.0f));
+					_sunTimeRate += Time.deltaTime / (BlueSkiesManager.Instance()._advanceTimeRate / 1000.0f);
 				}
 
 				if (_sunTimeRate < 0.0f)

@@ -209,7 +209,7 @@ namespace BlueSkies
 			// Each round ping-pongs B→C→B and releases each source as soon as it has been read.
 			// The offset set after a blit applies to the next one. With a radius of 2.5, round 0
 			// sets 15/768 and then 30/768, and round 1 sets 45/768 and then 60/768.
-			for (int it2 = 0; it2 < _radialBlurIterations; it2++)
+			for (int iteration = 0; iteration < _radialBlurIterations; iteration++)
 			{
 				// each iteration takes 2 * 6 samples
 				// we update _BlurRadius each time to cheaply get a very smooth look
@@ -217,13 +217,13 @@ namespace BlueSkies
 				RenderTexture lrColorC = RenderTexture.GetTemporary(rtW, rtH, 0);
 				Graphics.Blit(lrColorB, lrColorC, _sunShaftsMaterial, 1);
 				RenderTexture.ReleaseTemporary(lrColorB);
-				ofs = _sunShaftBlurRadius * (((it2 * 2.0f + 1.0f) * 6.0f)) / 768.0f;
+				ofs = _sunShaftBlurRadius * ((iteration * 2.0f + 1.0f) * 6.0f) / 768.0f;
 				_sunShaftsMaterial.SetVector("_BlurRadius4", new Vector4(ofs, ofs, 0.0f, 0.0f));
 
 				lrColorB = RenderTexture.GetTemporary(rtW, rtH, 0);
 				Graphics.Blit(lrColorC, lrColorB, _sunShaftsMaterial, 1);
 				RenderTexture.ReleaseTemporary(lrColorC);
-				ofs = _sunShaftBlurRadius * (((it2 * 2.0f + 2.0f) * 6.0f)) / 768.0f;
+				ofs = _sunShaftBlurRadius * ((iteration * 2.0f + 2.0f) * 6.0f) / 768.0f;
 				_sunShaftsMaterial.SetVector("_BlurRadius4", new Vector4(ofs, ofs, 0.0f, 0.0f));
 			}
 
