@@ -31,11 +31,9 @@ public class ParticleEmitterGenerator
 			throw new BlueSkiesException( "Invalid Parameters for Particle System Generation" );
 		}
 
-		_particleSize       = (float)(cloud.CloudDescriptor.PuffSize);
+		_particleSize       = cloud.CloudDescriptor.PuffSize;
 
-    GameObject psObject   = null;
-
-		psObject = UnityEngine.Object.Instantiate(_particleEmitterPrefab, cloud.Position, Quaternion.identity) as GameObject;
+		GameObject psObject = UnityEngine.Object.Instantiate(_particleEmitterPrefab, cloud.Position, Quaternion.identity) as GameObject;
 		
 		if (psObject != null)
 		{
@@ -121,8 +119,8 @@ public class ParticleEmitterGenerator
 
 		// set the number of clouds in the emitter
 		obj.GetComponent<ParticleEmitter>().emit                  = true;
-		obj.GetComponent<ParticleEmitter>().maxEmission           = (float)((Int32)numParticles);
-		obj.GetComponent<ParticleEmitter>().emitterVelocityScale  = (float)numParticles;
+		obj.GetComponent<ParticleEmitter>().maxEmission           = numParticles;
+		obj.GetComponent<ParticleEmitter>().emitterVelocityScale  = numParticles;
 	}
 	
 	
@@ -173,8 +171,7 @@ public class ParticleEmitterGenerator
 	{
 	  Vector3 dimensions = new Vector3(Single.MinValue, Single.MinValue, Single.MinValue);
 	
-  	Vector3[] maxBounds =  points;
-    foreach (Vector3 point in maxBounds)
+    foreach (Vector3 point in points)
     {
       if (point.x > dimensions.x)
       {

@@ -56,17 +56,12 @@ namespace BlueSkies
 				throw new BlueSkiesException("Invalid Parameters for Particle System Generation");
 			}
 			
-			_particleSize = (float)cloud.CloudDescriptor.PuffSize;
+			_particleSize = cloud.CloudDescriptor.PuffSize;
 			
 			//Generate our initial Particle System
-			UnityEngine.Object obj = null;
-			GameObject gameObj = null;
-			
-			obj = UnityEngine.Object.Instantiate(_particleSystemPrefab, 
+			GameObject gameObj = UnityEngine.Object.Instantiate(_particleSystemPrefab, 
 			    									cloud.Position, 
-													Quaternion.identity);
-			
-			gameObj = obj as GameObject;
+													Quaternion.identity) as GameObject;
 			
 			//Configure ParticleSystem
 			if (gameObj != null)
@@ -208,7 +203,7 @@ namespace BlueSkies
 			
 			//Get our emitter and ensure it isn't emitting any puffs
 			var em = particleSystem.emission;
-			em.rate = new ParticleSystem.MinMaxCurve() { constantMax = (float)numParticles };
+			em.rate = new ParticleSystem.MinMaxCurve() { constantMax = numParticles };
 			em.enabled = false;
 		
 			particleSystem.Play();
@@ -274,7 +269,7 @@ namespace BlueSkies
 				
 				//Hack because Unity's not reading the global UV map right - particle systems
 				//don't work well with the dome.
-				if (type == 5 /*Silverlining eCloudType 'Dome'*/)
+				if (type == (uint)CloudType.CIRRUS /*drawn as a dome*/)
 				{
 					particles[i].axisOfRotation = Vector3.right;
 					particles[i].rotation = -90f;

@@ -160,7 +160,6 @@ namespace BlueSkies
                     _particleSystem.startSize = Mathf.Lerp(_lowParticleSize, _highParticleSize, interpolator);
                     _particleSystem.startSpeed = Mathf.Lerp(_lowStartSpeed, _highStartSpeed, interpolator);
                     _particleSystem.startLifetime = Mathf.Abs(_particleSystemPrefab.transform.position.y / _particleSystem.startSpeed);
-                    em = _particleSystem.emission;                  
                     ParticleSystem.MinMaxCurve emissionRate = new ParticleSystem.MinMaxCurve();
                     
                     if(intensity == 0f)

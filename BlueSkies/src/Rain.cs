@@ -39,8 +39,8 @@ namespace BlueSkies
             float upperBoundX = bounds.w;
             
             // distance from lower/upper bounds on x and z-axis
-            float distanceFromLowerBoundZ = Mathf.Max(0, upperBoundZ - position.z);
-            float distanceFromUpperBoundZ = Mathf.Max(0, position.z - lowerBoundZ);
+            float distanceFromUpperBoundZ = Mathf.Max(0, upperBoundZ - position.z);
+            float distanceFromLowerBoundZ = Mathf.Max(0, position.z - lowerBoundZ);
             float distanceFromLowerBoundX = Mathf.Max(0, position.x - lowerBoundX);
             float distanceFromUpperBoundX = Mathf.Max(0, upperBoundX - position.x);
             
