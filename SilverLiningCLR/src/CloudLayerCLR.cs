@@ -8,7 +8,7 @@ CloudLayerCLR.cs
 To set up:
 
 1. Create the CloudLayerCLR object once you create your atmosphere
-   (see AtmosphereCLR.cs)
+   (see AtmosphereCLR in SilverLiningCLR.cs)
 
 CloudLayerCLR implements the .NET wrapper around the cloud layer C API (CloudLayer.h).
 For most functions correlating methods and declarations are available in the C-layer.

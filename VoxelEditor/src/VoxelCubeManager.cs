@@ -433,8 +433,7 @@ public class VoxelCubeManager : MonoBehaviour {
     }
 
     private GameObject createVoxel(Vector3 position, float globalScale) {
-        Vector3 LWD = new Vector3(globalScale, globalScale, globalScale);
-        return createVoxel(position, LWD);
+        return createVoxel(position, new Vector3(globalScale, globalScale, globalScale));
     }
 
     private GameObject createVoxel(Vector3 position, Vector3 scale) {
@@ -697,12 +696,12 @@ public class VoxelCubeManager : MonoBehaviour {
         }
     }
 
-    private void addVoxel(GameObject voxelToAdd) {
+    private void addVoxel(GameObject adjacentVoxel) {
         // move in direction of mouse point face normal
-        Vector3 voxelAtMousePointPosition = voxelToAdd.transform.position;
-        Vector3 newVoxelPosition = new Vector3(voxelAtMousePointPosition.x + 
-            _mouseDirection.x * _globalPuffSize, voxelAtMousePointPosition.y + 
-            _mouseDirection.y * _globalPuffSize, voxelAtMousePointPosition.z + 
+        Vector3 adjacentVoxelPosition = adjacentVoxel.transform.position;
+        Vector3 newVoxelPosition = new Vector3(adjacentVoxelPosition.x + 
+            _mouseDirection.x * _globalPuffSize, adjacentVoxelPosition.y + 
+            _mouseDirection.y * _globalPuffSize, adjacentVoxelPosition.z + 
             _mouseDirection.z * _globalPuffSize);
 
         // check if there's already a voxel occupying the space
@@ -737,9 +736,9 @@ public class VoxelCubeManager : MonoBehaviour {
                 IList<GameObject> faceLayer = getAllVoxelsInSameFaceLayer(firstVoxel);
                 if (faceLayer.Contains(_voxelAtMousePoint) && faceLayer.Contains(firstVoxel)) {
                     // able to use Vector subtraction to get the distance
-                    Vector3 firstVoxelPosition = _voxelAtMousePoint.transform.position;
+                    Vector3 mousePointVoxelPosition = _voxelAtMousePoint.transform.position;
                     Vector3 firstPosition = firstVoxel.transform.position;
-                    Vector3 firstAndMousePointDiff = firstVoxelPosition - firstPosition;
+                    Vector3 firstAndMousePointDiff = mousePointVoxelPosition - firstPosition;
 
                     foreach (GameObject voxelToCheck in faceLayer) {
                         if (!draggedEditableGameObjects.Contains(voxelToCheck)) {

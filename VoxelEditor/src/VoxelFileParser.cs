@@ -58,9 +58,9 @@ public class VoxelFileParser {
 		globalPuffSize = 0;
 
 		if(filePath.Length > 0 && File.Exists(filePath)) {
-			FileStream bsr = File.Open(filePath, FileMode.Open);
+			FileStream fileStream = File.Open(filePath, FileMode.Open);
 
-			using( BinaryReader reader = new BinaryReader(bsr) ) {
+			using( BinaryReader reader = new BinaryReader(fileStream) ) {
 
 				try {
 					if( readHeader(reader) && 
@@ -92,9 +92,9 @@ public class VoxelFileParser {
 				}
 			}
 
-			FileStream bsw = File.Open(filePath, FileMode.Create);
+			FileStream fileStream = File.Open(filePath, FileMode.Create);
 
-			using (BinaryWriter writer = new BinaryWriter(bsw)) {
+			using (BinaryWriter writer = new BinaryWriter(fileStream)) {
 				totalBytesWritten += writeHeader(writer);
 				totalBytesWritten += writePuffSize(writer, globalPuffSize);
 				totalBytesWritten += writeVoxelChunk(writer, numStoredVoxels);
@@ -215,7 +215,7 @@ public class VoxelFileParser {
 	}
 
 	private int writeVoxels(BinaryWriter writer, IDictionary<GameObject, int> voxels) {
-		int bytesWritted = 0;
+		int bytesWritten = 0;
 		if(writer != null) {
 			foreach( GameObject voxel in voxels.Keys ) {
 				Vector3 voxelPos = voxel.transform.position;
@@ -232,10 +232,10 @@ public class VoxelFileParser {
 					writer.Write((int)voxelScale.y);
 					writer.Write((int)voxelScale.z);
 					writer.Write(textureIndex + 1); // We want to shift down when we read (+/- shift -1 for end of materials)
-					bytesWritted += 28;
+					bytesWritten += 28;
 				}
 			}
 		}
-		return bytesWritted;
+		return bytesWritten;
 	}
 }
